@@ -1469,6 +1469,7 @@ namespace COB文件生成工具
 			public bool ReadGMBDate(string path)
 			{
 				Form1.CobRealList.Clear();
+				Form1.TexturesNames.Clear();
 				BinaryReader binaryReader = new BinaryReader(new StreamReader(path).BaseStream);
 				binaryReader.ReadBytes("GMDL V1.00".Length);
 				Form1.TexturesCount = binaryReader.ReadInt32();
