@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
@@ -78,6 +79,55 @@ namespace COB文件生成工具.Tests
 			return (name, new[] { x, y, z, x + d, y, z, x, y + d, z + d }, new[] { 0, 1, 2 });
 		}
 
+		// A box-shaped object: the 8 corners of a cuboid and its 12 triangles.
+		private static (string, float[], int[]) Box(string name, float x0, float y0, float z0, float x1, float y1, float z1)
+		{
+			return (name, new[] { x0, y0, z0, x1, y0, z0, x0, y1, z0, x1, y1, z0, x0, y0, z1, x1, y0, z1, x0, y1, z1, x1, y1, z1 }, new[] { 0, 1, 2, 1, 3, 2, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 3, 6, 3, 7, 6, 0, 2, 4, 2, 6, 4, 1, 3, 5, 3, 7, 5 });
+		}
+
+		// Box01 (-100..100) is the largest box; real_desk's face (13) lies in cell 1.1.1, lamp's (14) in cell 0.0.0.
+		private string Scene()
+		{
+			return this.Gmb(new[] { "wall.dds" }, Box("Box01", -100f, -100f, -100f, 100f, 100f, 100f), Tri("real_desk", 10f, 10f, 10f), Tri("lamp", -90f, -90f, -90f), Box("Box02", 0f, 0f, 0f, 190f, 190f, 190f));
+		}
+
+		// Reads the .cob written beside a GMB: the cell counts and their product, the cut sizes, box begin and end, and each cell's face numbers.
+		private static (int[] counts, float[] sizes, List<int[]> cells) Cob(string gmb)
+		{
+			using (BinaryReader r = new BinaryReader(File.OpenRead(Path.ChangeExtension(gmb, "cob"))))
+			{
+				Assert.Equal("COL V1.0\0\0", Encoding.ASCII.GetString(r.ReadBytes(10)));
+				int[] counts = Enumerable.Range(0, 4).Select(i => r.ReadInt32()).ToArray();
+				float[] sizes = Enumerable.Range(0, 9).Select(i => r.ReadSingle()).ToArray();
+				List<int[]> cells = Enumerable.Range(0, counts[3]).Select(i => Enumerable.Range(0, r.ReadInt32()).Select(j => r.ReadInt32()).ToArray()).ToList();
+				Assert.Equal(r.BaseStream.Length, r.BaseStream.Position);
+				return (counts, sizes, cells);
+			}
+		}
+
+		private string Label()
+		{
+			return this.Get<Label>("label1").Text;
+		}
+
+		private int[] Checked()
+		{
+			return this.Get<CheckedListBox>("CLB").CheckedIndices.Cast<int>().ToArray();
+		}
+
+		private void Click(string button)
+		{
+			this.Get<Button>(button).PerformClick();
+		}
+
+		// Sends a key to one of the cut size boxes and returns whether the box refused it.
+		private bool Press(string box, char key)
+		{
+			KeyPressEventArgs e = new KeyPressEventArgs(key);
+			typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this.Get<TextBox>(box), new object[] { e });
+			return e.Handled;
+		}
+
 		// Answers the next dialog above Form1 and returns its caption: a file dialog gets the path typed and opened, any other dialog is closed.
 		private List<string> Answer(string path = null)
 		{
@@ -89,12 +139,12 @@ namespace COB文件生成工具.Tests
 				foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != this.form).ToList())
 				{
 					seen.Add(dialog.Text);
-					List<Control> controls = Form1Tests.All(dialog).ToList();
 					if (path == null)
 					{
 						dialog.Close();
 						continue;
 					}
+					List<Control> controls = Form1Tests.All(dialog).ToList();
 					controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
 					controls.OfType<Button>().First(b => b.Text == "Open").PerformClick();
 				}
@@ -111,7 +161,7 @@ namespace COB文件生成工具.Tests
 		private void Load(string path)
 		{
 			this.Answer(path);
-			this.Get<Button>("BtnLoad").PerformClick();
+			this.Click("BtnLoad");
 		}
 
 		[Fact]
@@ -120,6 +170,198 @@ namespace COB文件生成工具.Tests
 			Assert.StartsWith("COB生成器『 普通版 v1.08 』", this.form.Text);
 			Assert.Equal("默认", this.Get<ComboBox>("CB_SelMatch").Text.Trim());
 			Assert.Equal(100f, Form1.CobCutSize_X);
+		}
+
+		[Fact]
+		public void LoadListsTheObjectsAndCancelLoadsNothing()
+		{
+			this.Answer();
+			this.Click("BtnLoad");
+			Assert.Empty(this.Get<CheckedListBox>("CLB").Items);
+			Assert.False(this.Get<Button>("BtnWrite").Enabled);
+			string gmb = this.Scene();
+			this.Load(gmb);
+			Assert.Equal(new[] { "Box01       <-0", "real_desk   <-1", "lamp        <-2", "Box02       <-3" }, this.Get<CheckedListBox>("CLB").Items.Cast<string>());
+			Assert.All(new[] { "BtnWrite", "BtnAuto", "BtnInvert", "BtnAll" }, b => Assert.True(this.Get<Button>(b).Enabled));
+			Assert.Equal(gmb + " GMB载入成功!", this.Label());
+		}
+
+		[Fact]
+		public void GenerateWritesTheCheckedFacesIntoTheLargestBoxsCells()
+		{
+			string gmb = this.Scene();
+			this.Load(gmb);
+			this.Get<CheckedListBox>("CLB").SetItemChecked(1, true);
+			this.Click("BtnWrite");
+			Assert.Equal(Path.ChangeExtension(gmb, "cob") + "生成成功!", this.Label());
+			(int[] counts, float[] sizes, List<int[]> cells) = Form1Tests.Cob(gmb);
+			Assert.Equal(new[] { 3, 3, 3, 27 }, counts);
+			Assert.Equal(new[] { 100f, 100f, 100f, -100f, -100f, -100f, 100f, 100f, 100f }, sizes);
+			Assert.Equal(new[] { 12 }, cells[13]);
+			Assert.Equal(26, cells.Count(c => c.Length == 0));
+		}
+
+		[Fact]
+		public void GenerateWithNothingCheckedChecksAll()
+		{
+			string gmb = this.Scene();
+			this.Load(gmb);
+			this.Click("BtnWrite");
+			Assert.Equal(new[] { 0, 1, 2, 3 }, this.Checked());
+			List<int[]> cells = Form1Tests.Cob(gmb).cells;
+			Assert.Equal(new[] { 13 }, cells[0]);
+			Assert.Equal(new[] { 12 }, cells[13]);
+		}
+
+		[Fact]
+		public void GenerateWithoutABoxShapedObjectSaysSo()
+		{
+			// each object fails one rule: too few vertices and faces, a side under 100, a size under 10
+			string gmb = this.Gmb(new[] { "wall.dds" }, Tri("tri", 0f, 0f, 0f, 1000f), Box("flat", 0f, 0f, 0f, 1000f, 1000f, 50f), Box("cube", 0f, 0f, 0f, 150f, 150f, 150f));
+			this.Load(gmb);
+			this.Click("BtnWrite");
+			Assert.Equal("包围盒不存在，无法生成cob!", this.Label());
+			Assert.False(File.Exists(Path.ChangeExtension(gmb, "cob")));
+		}
+
+		[Fact]
+		public void GenerateWithANamedBoxUsesItsExtent()
+		{
+			string gmb = this.Gmb(new[] { "wall.dds" }, Tri("candle", -50f, -50f, -50f, 300f), Tri("real_desk", 10f, 10f, 10f));
+			this.Load(gmb);
+			this.Get<CheckBox>("CB_SafeBox").Checked = true;
+			Assert.Equal("Candle", this.Get<TextBox>("TB_SafeName").Text);
+			this.Click("BtnWrite");
+			(int[] counts, float[] sizes, List<int[]> cells) = Form1Tests.Cob(gmb);
+			Assert.Equal(new[] { 4, 4, 4, 64 }, counts);
+			Assert.Equal(new[] { -50f, -50f, -50f, 250f, 250f, 250f }, sizes.Skip(3));
+		}
+
+		[Fact]
+		public void GenerateWithAnUnknownBoxNameWarnsAndWritesNothing()
+		{
+			string gmb = this.Scene();
+			this.Load(gmb);
+			this.Get<CheckBox>("CB_SafeBox").Checked = true;
+			this.Get<TextBox>("TB_SafeName").Text = "Lantern";
+			List<string> seen = this.Answer();
+			this.Click("BtnWrite");
+			Assert.Single(seen);
+			Assert.Equal("包围盒不存在，请检查包围盒名称!", this.Label());
+			Assert.False(File.Exists(Path.ChangeExtension(gmb, "cob")));
+		}
+
+		[Fact]
+		public void FitLevelSetsTheCutSizeOfTheGrid()
+		{
+			string gmb = this.Scene();
+			this.Load(gmb);
+			this.Get<ComboBox>("CB_SelMatch").SelectedIndex = 0;
+			this.Click("BtnWrite");
+			(int[] counts, float[] sizes, List<int[]> cells) = Form1Tests.Cob(gmb);
+			Assert.Equal(new[] { 7, 7, 7, 343 }, counts);
+			Assert.Equal(new[] { 30f, 30f, 30f }, sizes.Take(3));
+		}
+
+		[Fact]
+		public void OwnCutSizesSetTheGridAndUntickingGoesBack()
+		{
+			string gmb = this.Scene();
+			this.Load(gmb);
+			CheckBox match = this.Get<CheckBox>("CB_Match");
+			match.Checked = true;
+			Assert.False(this.Get<ComboBox>("CB_SelMatch").Enabled);
+			Assert.True(this.Get<TextBox>("TB_posX").Enabled);
+			Assert.Equal(100f, Form1.CobCutSize_X);
+			this.Get<TextBox>("TB_posX").Text = "50";
+			this.Get<TextBox>("TB_posY").Text = "40";
+			this.Get<TextBox>("TB_posZ").Text = "25";
+			this.Press("TB_posZ", '5');
+			this.Click("BtnWrite");
+			(int[] counts, float[] sizes, List<int[]> cells) = Form1Tests.Cob(gmb);
+			Assert.Equal(new[] { 5, 6, 9, 270 }, counts);
+			Assert.Equal(new[] { 50f, 40f, 25f }, sizes.Take(3));
+			match.Checked = false;
+			Assert.True(this.Get<ComboBox>("CB_SelMatch").Enabled);
+			Assert.Equal(101.6f, Form1.CobCutSize_X);
+		}
+
+		[Fact]
+		public void OwnCutSizesRefuseLettersAndResetOutOfRange()
+		{
+			this.Get<CheckBox>("CB_Match").Checked = true;
+			Assert.True(this.Press("TB_posX", 'a'));
+			Assert.False(this.Press("TB_posX", '7'));
+			Assert.False(this.Press("TB_posX", '\b'));
+			this.Get<TextBox>("TB_posX").Text = "0";
+			this.Press("TB_posX", '1');
+			Assert.Equal(new[] { 101f, 101f, 101f }, new[] { Form1.CobCutSize_X, Form1.CobCutSize_Y, Form1.CobCutSize_Z });
+			Assert.Equal("101", this.Get<TextBox>("TB_posY").Text);
+			this.Get<TextBox>("TB_posZ").Text = "10000";
+			this.Press("TB_posZ", '1');
+			Assert.Equal(101f, Form1.CobCutSize_Z);
+		}
+
+		[Fact]
+		public void SelectAllAndInvert()
+		{
+			this.Load(this.Scene());
+			this.Get<CheckedListBox>("CLB").SetItemChecked(0, true);
+			this.Click("BtnInvert");
+			Assert.Equal(new[] { 1, 2, 3 }, this.Checked());
+			this.Click("BtnAll");
+			Assert.Equal(new[] { 0, 1, 2, 3 }, this.Checked());
+		}
+
+		[Fact]
+		public void IndexNamesCheckByPrefixInAnyCase()
+		{
+			this.Load(this.Scene());
+			this.Get<TextBox>("TBindex1").Text = "REAL";
+			Assert.Equal(new[] { 1 }, this.Checked());
+			this.Get<TextBox>("TBindex2").Text = "bo";
+			Assert.Equal(new[] { 0, 1, 3 }, this.Checked());
+		}
+
+		[Fact]
+		public void RecogniseChecksSolidPrefixesOrSaysNoneFound()
+		{
+			this.Load(this.Gmb(new[] { "wall.dds" }, Tri("cob_a", 0f, 0f, 0f), Tri("Real_b", 0f, 0f, 0f), Tri("other", 0f, 0f, 0f), Tri("ENS_c", 0f, 0f, 0f), Tri("entity_d", 0f, 0f, 0f), Tri("solid_e", 0f, 0f, 0f)));
+			this.Click("BtnAuto");
+			Assert.Equal("自动识别:  需要实体模型5个", this.Label());
+			Assert.Equal(new[] { 0, 1, 3, 4, 5 }, this.Checked());
+			this.Load(this.Gmb(new[] { "wall.dds" }, Tri("lamp", 0f, 0f, 0f)));
+			this.Click("BtnAuto");
+			Assert.StartsWith("未识别到实体前缀模型名", this.Label());
+			Assert.Empty(this.Checked());
+		}
+
+		[Fact]
+		public void HelpAndAboutShowTheirMessages()
+		{
+			List<string> help = this.Answer();
+			this.Click("Btn_Help");
+			List<string> about = this.Answer();
+			this.Click("BTNMine");
+			Assert.Equal(new[] { "模型实体说明" }, help);
+			Assert.Equal(new[] { "COB生成器 1.08" }, about);
+		}
+
+		[Fact]
+		public void FaceToSafeFillsTheGridThatWriteCOBTxtWrites()
+		{
+			string gmb = this.Scene();
+			this.Load(gmb);
+			this.Get<CheckedListBox>("CLB").SetItemChecked(1, true);
+			this.Click("BtnWrite");
+			this.form.initboxcob();
+			this.form.FaceToSafe();
+			string txt = Path.Combine(this.dir, "scene.txt");
+			this.form.writeCOBTxt(txt);
+			string[] lines = File.ReadAllLines(txt);
+			Assert.Equal(new[] { "1.文件头: COL V1.0 <byte*10>", "2.包围盒XYZ分割数目和乘积<int*4>:3 3 3 27", "3.填充值CobCutSize<float*3>:100 100 100", "-100 -100 -100", "100 100 100", "0.0.0->0 " }, lines.Take(6));
+			Assert.Equal("1.1.1->1 D ", lines[5 + 13]);
+			Assert.Equal(32, lines.Length);
 		}
 
 		[Fact]
