@@ -85,10 +85,12 @@ namespace COB文件生成工具.Tests
 			return (name, new[] { x0, y0, z0, x1, y0, z0, x0, y1, z0, x1, y1, z0, x0, y0, z1, x1, y0, z1, x0, y1, z1, x1, y1, z1 }, new[] { 0, 1, 2, 1, 3, 2, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 3, 6, 3, 7, 6, 0, 2, 4, 2, 6, 4, 1, 3, 5, 3, 7, 5 });
 		}
 
-		// Box01 (-100..100) is the largest box; real_desk's face (13) lies in cell 1.1.1, lamp's (14) in cell 0.0.0.
-		private string Scene()
+		// Writes and loads a scene in which Box01 (-100..100) is the largest box; real_desk's face (13) lies in cell 1.1.1, lamp's (14) in cell 0.0.0.
+		private string LoadScene()
 		{
-			return this.Gmb(new[] { "wall.dds" }, Box("Box01", -100f, -100f, -100f, 100f, 100f, 100f), Tri("real_desk", 10f, 10f, 10f), Tri("lamp", -90f, -90f, -90f), Box("Box02", 0f, 0f, 0f, 190f, 190f, 190f));
+			string gmb = this.Gmb(new[] { "wall.dds" }, Box("Box01", -100f, -100f, -100f, 100f, 100f, 100f), Tri("real_desk", 10f, 10f, 10f), Tri("lamp", -90f, -90f, -90f), Box("Box02", 0f, 0f, 0f, 190f, 190f, 190f));
+			this.Load(gmb);
+			return gmb;
 		}
 
 		// Reads the .cob written beside a GMB: the cell counts and their product, the cut sizes, box begin and end, and each cell's face numbers.
@@ -179,8 +181,7 @@ namespace COB文件生成工具.Tests
 			this.Click("BtnLoad");
 			Assert.Empty(this.Get<CheckedListBox>("CLB").Items);
 			Assert.False(this.Get<Button>("BtnWrite").Enabled);
-			string gmb = this.Scene();
-			this.Load(gmb);
+			string gmb = this.LoadScene();
 			Assert.Equal(new[] { "Box01       <-0", "real_desk   <-1", "lamp        <-2", "Box02       <-3" }, this.Get<CheckedListBox>("CLB").Items.Cast<string>());
 			Assert.All(new[] { "BtnWrite", "BtnAuto", "BtnInvert", "BtnAll" }, b => Assert.True(this.Get<Button>(b).Enabled));
 			Assert.Equal(gmb + " GMB载入成功!", this.Label());
@@ -189,8 +190,7 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void GenerateWritesTheCheckedFacesIntoTheLargestBoxsCells()
 		{
-			string gmb = this.Scene();
-			this.Load(gmb);
+			string gmb = this.LoadScene();
 			this.Get<CheckedListBox>("CLB").SetItemChecked(1, true);
 			this.Click("BtnWrite");
 			Assert.Equal(Path.ChangeExtension(gmb, "cob") + "生成成功!", this.Label());
@@ -204,8 +204,7 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void GenerateWithNothingCheckedChecksAll()
 		{
-			string gmb = this.Scene();
-			this.Load(gmb);
+			string gmb = this.LoadScene();
 			this.Click("BtnWrite");
 			Assert.Equal(new[] { 0, 1, 2, 3 }, this.Checked());
 			List<int[]> cells = Form1Tests.Cob(gmb).cells;
@@ -240,8 +239,7 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void GenerateWithAnUnknownBoxNameWarnsAndWritesNothing()
 		{
-			string gmb = this.Scene();
-			this.Load(gmb);
+			string gmb = this.LoadScene();
 			this.Get<CheckBox>("CB_SafeBox").Checked = true;
 			this.Get<TextBox>("TB_SafeName").Text = "Lantern";
 			List<string> seen = this.Answer();
@@ -254,8 +252,7 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void FitLevelSetsTheCutSizeOfTheGrid()
 		{
-			string gmb = this.Scene();
-			this.Load(gmb);
+			string gmb = this.LoadScene();
 			this.Get<ComboBox>("CB_SelMatch").SelectedIndex = 0;
 			this.Click("BtnWrite");
 			(int[] counts, float[] sizes, List<int[]> cells) = Form1Tests.Cob(gmb);
@@ -266,8 +263,7 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void OwnCutSizesSetTheGridAndUntickingGoesBack()
 		{
-			string gmb = this.Scene();
-			this.Load(gmb);
+			string gmb = this.LoadScene();
 			CheckBox match = this.Get<CheckBox>("CB_Match");
 			match.Checked = true;
 			Assert.False(this.Get<ComboBox>("CB_SelMatch").Enabled);
@@ -305,7 +301,7 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void SelectAllAndInvert()
 		{
-			this.Load(this.Scene());
+			this.LoadScene();
 			this.Get<CheckedListBox>("CLB").SetItemChecked(0, true);
 			this.Click("BtnInvert");
 			Assert.Equal(new[] { 1, 2, 3 }, this.Checked());
@@ -316,7 +312,7 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void IndexNamesCheckByPrefixInAnyCase()
 		{
-			this.Load(this.Scene());
+			this.LoadScene();
 			this.Get<TextBox>("TBindex1").Text = "REAL";
 			Assert.Equal(new[] { 1 }, this.Checked());
 			this.Get<TextBox>("TBindex2").Text = "bo";
@@ -350,8 +346,7 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void FaceToSafeFillsTheGridThatWriteCOBTxtWrites()
 		{
-			string gmb = this.Scene();
-			this.Load(gmb);
+			string gmb = this.LoadScene();
 			this.Get<CheckedListBox>("CLB").SetItemChecked(1, true);
 			this.Click("BtnWrite");
 			this.form.initboxcob();
