@@ -22,7 +22,6 @@ namespace COB文件生成工具
 
 		private void BtnLoad_Click(object sender, EventArgs e)
 		{
-			this.CLB.Items.Clear();
 			OpenFileDialog openFileDialog = new OpenFileDialog();
 			openFileDialog.Filter = "GMB文件(*.GMB)|*.GMB";
 			bool canceled = openFileDialog.ShowDialog() != DialogResult.OK;
@@ -36,6 +35,7 @@ namespace COB文件生成工具
 				}
 				else
 				{
+					this.CLB.Items.Clear();
 					this.SetList();
 					this.BtnWrite.Enabled = true;
 					this.BtnAuto.Enabled = true;
@@ -122,12 +122,12 @@ namespace COB文件生成工具
 		public int GetbaoweiheInfo()
 		{
 			Form1.baoweiheName = this.TB_SafeName.Text.ToUpper();
-			float minX = 0f;
-			float minY = 0f;
-			float minZ = 0f;
-			float maxX = 0f;
-			float maxY = 0f;
-			float maxZ = 0f;
+			float minX = float.MaxValue;
+			float minY = float.MaxValue;
+			float minZ = float.MaxValue;
+			float maxX = float.MinValue;
+			float maxY = float.MinValue;
+			float maxZ = float.MinValue;
 			for (int i = 0; i < Form1.SceneObjectsCount; i++)
 			{
 				bool found = string.Compare(Form1.SceneObjectsArr[i].name.ToUpper(), Form1.baoweiheName) == 0;
@@ -466,7 +466,15 @@ namespace COB文件生成工具
 
 		public void intersectBox()
 		{
-			Form1.cobfaceArr[Form1.baoweihe.Number].isreal = false;
+			int boxFace = 0;
+			for (int i = 0; i < Form1.baoweihe.Number; i++)
+			{
+				boxFace += Form1.SceneObjectsArr[i].FacesNum;
+			}
+			for (int i = boxFace; i < boxFace + Form1.SceneObjectsArr[Form1.baoweihe.Number].FacesNum; i++)
+			{
+				Form1.cobfaceArr[i].isreal = false;
+			}
 			for (int i = 0; i < Form1.FacesCount; i++)
 			{
 				bool overlaps = this.cobfacetobox[i].point8.x > Form1.baoweihe.beginx && this.cobfacetobox[i].point8.y > Form1.baoweihe.beginy && this.cobfacetobox[i].point8.z > Form1.baoweihe.beginz;
@@ -481,7 +489,7 @@ namespace COB文件生成工具
 					bool outside = this.cobfacetobox[i].point1.x > Form1.baoweihe.endx || this.cobfacetobox[i].point1.y > Form1.baoweihe.endy || this.cobfacetobox[i].point1.z > Form1.baoweihe.endz;
 					if (!outside)
 					{
-						bool onGrid = (this.cobfacetobox[i].point1.x - Form1.baoweihe.beginx) % Form1.CobCutSize_X == 0f || (this.cobfacetobox[i].point1.y - Form1.baoweihe.beginy) % Form1.CobCutSize_Y == 0f || (this.cobfacetobox[i].point1.z - Form1.baoweihe.beginz) % Form1.CobCutSize_Z == 0f || (this.cobfacetobox[i].point8.x - Form1.baoweihe.beginx) % Form1.CobCutSize_X == 0f || (this.cobfacetobox[i].point8.x - Form1.baoweihe.beginx) % Form1.CobCutSize_Y == 0f || (this.cobfacetobox[i].point8.x - Form1.baoweihe.beginx) % Form1.CobCutSize_Z == 0f;
+						bool onGrid = (this.cobfacetobox[i].point1.x - Form1.baoweihe.beginx) % Form1.CobCutSize_X == 0f || (this.cobfacetobox[i].point1.y - Form1.baoweihe.beginy) % Form1.CobCutSize_Y == 0f || (this.cobfacetobox[i].point1.z - Form1.baoweihe.beginz) % Form1.CobCutSize_Z == 0f || (this.cobfacetobox[i].point8.x - Form1.baoweihe.beginx) % Form1.CobCutSize_X == 0f || (this.cobfacetobox[i].point8.y - Form1.baoweihe.beginy) % Form1.CobCutSize_Y == 0f || (this.cobfacetobox[i].point8.z - Form1.baoweihe.beginz) % Form1.CobCutSize_Z == 0f;
 						if (onGrid)
 						{
 							bool onPlaneX = (this.cobfacetobox[i].point1.x - Form1.baoweihe.beginx) % Form1.CobCutSize_X == 0f && (this.cobfacetobox[i].point1.y - Form1.baoweihe.beginy) % Form1.CobCutSize_Y != 0f && (this.cobfacetobox[i].point1.z - Form1.baoweihe.beginz) % Form1.CobCutSize_Z != 0f;
@@ -643,6 +651,27 @@ namespace COB文件生成工具
 									}
 								}
 							}
+							bool onOtherLines = !onPlaneX && !onPlaneY && !onPlaneZ && !onEdgeXY;
+							if (onOtherLines)
+							{
+								int fromX = ((this.cobfacetobox[i].point1.x - Form1.baoweihe.beginx) % Form1.CobCutSize_X == 0f && startX - 1 >= 0) ? (startX - 1) : startX;
+								int fromY = ((this.cobfacetobox[i].point1.y - Form1.baoweihe.beginy) % Form1.CobCutSize_Y == 0f && startY - 1 >= 0) ? (startY - 1) : startY;
+								int fromZ = ((this.cobfacetobox[i].point1.z - Form1.baoweihe.beginz) % Form1.CobCutSize_Z == 0f && startZ - 1 >= 0) ? (startZ - 1) : startZ;
+								for (int z = fromZ; z <= stopZ; z++)
+								{
+									for (int y = fromY; y <= stopY; y++)
+									{
+										for (int x = fromX; x <= stopX; x++)
+										{
+											bool isreal = Form1.cobfaceArr[i].isreal;
+											if (isreal)
+											{
+												Form1.boxcob[z, y, x].NumberArr.Add(Form1.cobfaceArr[i].Number);
+											}
+										}
+									}
+								}
+							}
 						}
 						else
 						{
@@ -717,11 +746,11 @@ namespace COB文件生成工具
 					{
 						cellEndZ = 0;
 					}
-					for (int j = cellBeginZ; j < cellEndZ + 1; j++)
+					for (int j = cellBeginZ; j < cellEndZ + 1 && j <= Form1.baoweihe.znum; j++)
 					{
-						for (int k = cellBeginY; k < cellEndY + 1; k++)
+						for (int k = cellBeginY; k < cellEndY + 1 && k <= Form1.baoweihe.ynum; k++)
 						{
-							for (int l = cellBeginX; l < cellEndX + 1; l++)
+							for (int l = cellBeginX; l < cellEndX + 1 && l <= Form1.baoweihe.xnum; l++)
 							{
 								bool isreal = Form1.cobfaceArr[i].isreal;
 								if (isreal)
@@ -1046,6 +1075,11 @@ namespace COB文件生成工具
 			}
 		}
 
+		private void TB_posX_KeyUp(object sender, KeyEventArgs e)
+		{
+			this.TB_posX_KeyPress(sender, new KeyPressEventArgs('\b'));
+		}
+
 		private void Btn_Help_Click(object sender, EventArgs e)
 		{
 			MessageBox.Show("\r\n在3DMAX2012里,把需要实体的模型，按照下面的前缀命名\r\n例: real_desk  real_stone  solid_floor \r\n前缀: real ens solid entity", "模型实体说明");
@@ -1139,6 +1173,7 @@ namespace COB文件生成工具
 			this.TB_posZ.Text = "100";
 			this.TB_posZ.TextAlign = HorizontalAlignment.Center;
 			this.TB_posZ.KeyPress += new KeyPressEventHandler(this.TB_posX_KeyPress);
+			this.TB_posZ.KeyUp += new KeyEventHandler(this.TB_posX_KeyUp);
 			this.TB_posY.Font = new Font("隶书", 9.75f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
 			this.TB_posY.Location = new Point(103, 105);
 			this.TB_posY.MaxLength = 4;
@@ -1148,6 +1183,7 @@ namespace COB文件生成工具
 			this.TB_posY.Text = "100";
 			this.TB_posY.TextAlign = HorizontalAlignment.Center;
 			this.TB_posY.KeyPress += new KeyPressEventHandler(this.TB_posX_KeyPress);
+			this.TB_posY.KeyUp += new KeyEventHandler(this.TB_posX_KeyUp);
 			this.TB_posX.Font = new Font("隶书", 9.75f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
 			this.TB_posX.Location = new Point(63, 105);
 			this.TB_posX.MaxLength = 4;
@@ -1157,6 +1193,7 @@ namespace COB文件生成工具
 			this.TB_posX.Text = "100";
 			this.TB_posX.TextAlign = HorizontalAlignment.Center;
 			this.TB_posX.KeyPress += new KeyPressEventHandler(this.TB_posX_KeyPress);
+			this.TB_posX.KeyUp += new KeyEventHandler(this.TB_posX_KeyUp);
 			this.CB_SafeBox.AutoSize = true;
 			this.CB_SafeBox.Font = new Font("宋体", 9f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
 			this.CB_SafeBox.Location = new Point(10, 143);

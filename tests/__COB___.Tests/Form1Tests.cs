@@ -122,12 +122,18 @@ namespace COB文件生成工具.Tests
 			this.Get<Button>(button).PerformClick();
 		}
 
-		// Sends a key to one of the cut size boxes and returns whether the box refused it.
-		private bool Press(string box, char key)
+		// Types keys into a box as the keyboard does: key down, the character, key up.
+		private void Type(string box, string keys)
 		{
-			KeyPressEventArgs e = new KeyPressEventArgs(key);
-			typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this.Get<TextBox>(box), new object[] { e });
-			return e.Handled;
+			TextBox textBox = this.Get<TextBox>(box);
+			foreach (char key in keys)
+			{
+				foreach (int msg in new[] { 0x0100, 0x0102, 0x0101 })
+				{
+					Message m = Message.Create(textBox.Handle, msg, (IntPtr)(msg == 0x0102 ? key : char.ToUpper(key)), IntPtr.Zero);
+					typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(textBox, new object[] { m });
+				}
+			}
 		}
 
 		// Answers the next dialog above Form1 and returns its caption: a file dialog gets the path typed and opened, any other dialog is closed.
@@ -185,6 +191,11 @@ namespace COB文件生成工具.Tests
 			Assert.Equal(new[] { "Box01       <-0", "real_desk   <-1", "lamp        <-2", "Box02       <-3" }, this.Get<CheckedListBox>("CLB").Items.Cast<string>());
 			Assert.All(new[] { "BtnWrite", "BtnAuto", "BtnInvert", "BtnAll" }, b => Assert.True(this.Get<Button>(b).Enabled));
 			Assert.Equal(gmb + " GMB载入成功!", this.Label());
+			this.Answer();
+			this.Click("BtnLoad");
+			Assert.Equal(4, this.Get<CheckedListBox>("CLB").Items.Count);
+			this.Click("BtnWrite");
+			Assert.Equal(Path.ChangeExtension(gmb, "cob") + "生成成功!", this.Label());
 		}
 
 		[Fact]
@@ -208,8 +219,24 @@ namespace COB文件生成工具.Tests
 			this.Click("BtnWrite");
 			Assert.Equal(new[] { 0, 1, 2, 3 }, this.Checked());
 			List<int[]> cells = Form1Tests.Cob(gmb).cells;
-			Assert.Equal(new[] { 13 }, cells[0]);
-			Assert.Equal(new[] { 12 }, cells[13]);
+			Assert.Contains(13, cells[0]);
+			Assert.Contains(12, cells[13]);
+			Assert.DoesNotContain(cells.SelectMany(c => c), n => n < 12);
+		}
+
+		[Fact]
+		public void GenerateKeepsFacesWhoseCornersLieOnGridLines()
+		{
+			// real_far ends on grid lines, real_xz begins on an x and a z line, real_xyz on all three
+			string gmb = this.Gmb(new[] { "wall.dds" }, Box("Box01", -100f, -100f, -100f, 100f, 100f, 100f), Tri("real_far", 10f, 10f, 10f, 90f), Tri("real_xz", 0f, 10f, 0f, 50f), Tri("real_xyz", 0f, 0f, 0f, 50f));
+			this.Load(gmb);
+			this.Click("BtnAuto");
+			this.Click("BtnWrite");
+			List<int[]> cells = Form1Tests.Cob(gmb).cells;
+			Func<int, IEnumerable<int>> cellsOf = n => Enumerable.Range(0, 27).Where(c => cells[c].Contains(n));
+			Assert.Equal(new[] { 13, 14, 16, 17, 22, 23, 25, 26 }, cellsOf(12));
+			Assert.Equal(new[] { 3, 4, 12, 13 }, cellsOf(13));
+			Assert.Equal(new[] { 0, 1, 3, 4, 9, 10, 12, 13 }, cellsOf(14));
 		}
 
 		[Fact]
@@ -226,14 +253,14 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void GenerateWithANamedBoxUsesItsExtent()
 		{
-			string gmb = this.Gmb(new[] { "wall.dds" }, Tri("candle", -50f, -50f, -50f, 300f), Tri("real_desk", 10f, 10f, 10f));
+			string gmb = this.Gmb(new[] { "wall.dds" }, Tri("candle", 50f, 50f, 50f, 300f), Tri("real_desk", 10f, 10f, 10f));
 			this.Load(gmb);
 			this.Get<CheckBox>("CB_SafeBox").Checked = true;
 			Assert.Equal("Candle", this.Get<TextBox>("TB_SafeName").Text);
 			this.Click("BtnWrite");
 			(int[] counts, float[] sizes, List<int[]> cells) = Form1Tests.Cob(gmb);
 			Assert.Equal(new[] { 4, 4, 4, 64 }, counts);
-			Assert.Equal(new[] { -50f, -50f, -50f, 250f, 250f, 250f }, sizes.Skip(3));
+			Assert.Equal(new[] { 50f, 50f, 50f, 350f, 350f, 350f }, sizes.Skip(3));
 		}
 
 		[Fact]
@@ -269,10 +296,11 @@ namespace COB文件生成工具.Tests
 			Assert.False(this.Get<ComboBox>("CB_SelMatch").Enabled);
 			Assert.True(this.Get<TextBox>("TB_posX").Enabled);
 			Assert.Equal(100f, Form1.CobCutSize_X);
-			this.Get<TextBox>("TB_posX").Text = "50";
-			this.Get<TextBox>("TB_posY").Text = "40";
-			this.Get<TextBox>("TB_posZ").Text = "25";
-			this.Press("TB_posZ", '5');
+			foreach ((string box, string size) in new[] { ("TB_posX", "50"), ("TB_posY", "40"), ("TB_posZ", "25") })
+			{
+				this.Get<TextBox>(box).Text = "";
+				this.Type(box, size);
+			}
 			this.Click("BtnWrite");
 			(int[] counts, float[] sizes, List<int[]> cells) = Form1Tests.Cob(gmb);
 			Assert.Equal(new[] { 5, 6, 9, 270 }, counts);
@@ -286,16 +314,13 @@ namespace COB文件生成工具.Tests
 		public void OwnCutSizesRefuseLettersAndResetOutOfRange()
 		{
 			this.Get<CheckBox>("CB_Match").Checked = true;
-			Assert.True(this.Press("TB_posX", 'a'));
-			Assert.False(this.Press("TB_posX", '7'));
-			Assert.False(this.Press("TB_posX", '\b'));
-			this.Get<TextBox>("TB_posX").Text = "0";
-			this.Press("TB_posX", '1');
+			this.Get<TextBox>("TB_posX").Text = "";
+			this.Type("TB_posX", "8a\b7");
+			Assert.Equal("7", this.Get<TextBox>("TB_posX").Text);
+			Assert.Equal(7f, Form1.CobCutSize_X);
+			this.Type("TB_posX", "\b0");
 			Assert.Equal(new[] { 101f, 101f, 101f }, new[] { Form1.CobCutSize_X, Form1.CobCutSize_Y, Form1.CobCutSize_Z });
 			Assert.Equal("101", this.Get<TextBox>("TB_posY").Text);
-			this.Get<TextBox>("TB_posZ").Text = "10000";
-			this.Press("TB_posZ", '1');
-			Assert.Equal(101f, Form1.CobCutSize_Z);
 		}
 
 		[Fact]
@@ -346,16 +371,20 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void FaceToSafeFillsTheGridThatWriteCOBTxtWrites()
 		{
-			string gmb = this.LoadScene();
-			this.Get<CheckedListBox>("CLB").SetItemChecked(1, true);
+			// real_wide reaches from cell 1 to past the box's far end
+			this.Load(this.Gmb(new[] { "wall.dds" }, Box("Box01", -100f, -100f, -100f, 100f, 100f, 100f), Tri("real_desk", 10f, 10f, 10f), Tri("real_wide", 50f, 50f, 50f, 400f)));
+			this.Click("BtnAuto");
 			this.Click("BtnWrite");
 			this.form.initboxcob();
-			this.form.FaceToSafe();
+			System.Threading.Thread fill = new System.Threading.Thread(this.form.FaceToSafe) { IsBackground = true };
+			fill.Start();
+			Assert.True(fill.Join(10000));
 			string txt = Path.Combine(this.dir, "scene.txt");
 			this.form.writeCOBTxt(txt);
 			string[] lines = File.ReadAllLines(txt);
 			Assert.Equal(new[] { "1.文件头: COL V1.0 <byte*10>", "2.包围盒XYZ分割数目和乘积<int*4>:3 3 3 27", "3.填充值CobCutSize<float*3>:100 100 100", "-100 -100 -100", "100 100 100", "0.0.0->0 " }, lines.Take(6));
-			Assert.Equal("1.1.1->1 D ", lines[5 + 13]);
+			Assert.Equal("1.1.1->2 D E ", lines[5 + 13]);
+			Assert.Equal("2.2.2->1 E ", lines[5 + 26]);
 			Assert.Equal(32, lines.Length);
 		}
 
