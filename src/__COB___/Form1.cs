@@ -229,7 +229,7 @@ namespace COB文件生成工具
 					bool bigEnough = safeT.xlen >= 100f && safeT.ylen >= 100f && safeT.zlen >= 100f;
 					if (bigEnough)
 					{
-						safeT.PowData = (float)Math.Pow((double)(safeT.xlen / 100f), 2.0) + (float)Math.Pow((double)(safeT.ylen / 100f), 2.0) + (float)Math.Pow((double)(safeT.zlen / 100f), 2.0);
+						safeT.PowData = (float)Math.Pow(safeT.xlen / 100f, 2.0) + (float)Math.Pow(safeT.ylen / 100f, 2.0) + (float)Math.Pow(safeT.zlen / 100f, 2.0);
 						bool largeEnough = safeT.PowData >= 10f;
 						if (largeEnough)
 						{
@@ -388,9 +388,9 @@ namespace COB文件生成工具
 					{
 						Form1.boxcob[i, j, k].NumberArr = new List<int>();
 						Form1.boxcob[i, j, k].AllNumber = 0;
-						Form1.boxcob[i, j, k].beginx = Form1.baoweihe.beginx + Form1.CobCutSize_X * (float)k;
-						Form1.boxcob[i, j, k].beginy = Form1.baoweihe.beginy + Form1.CobCutSize_Y * (float)j;
-						Form1.boxcob[i, j, k].beginz = Form1.baoweihe.beginz + Form1.CobCutSize_Z * (float)i;
+						Form1.boxcob[i, j, k].beginx = Form1.baoweihe.beginx + Form1.CobCutSize_X * k;
+						Form1.boxcob[i, j, k].beginy = Form1.baoweihe.beginy + Form1.CobCutSize_Y * j;
+						Form1.boxcob[i, j, k].beginz = Form1.baoweihe.beginz + Form1.CobCutSize_Z * i;
 						Form1.boxcob[i, j, k].endx = Form1.boxcob[i, j, k].beginx + Form1.CobCutSize_X;
 						Form1.boxcob[i, j, k].endy = Form1.boxcob[i, j, k].beginy + Form1.CobCutSize_Y;
 						Form1.boxcob[i, j, k].endz = Form1.boxcob[i, j, k].beginz + Form1.CobCutSize_Z;
@@ -1524,7 +1524,7 @@ namespace COB文件生成工具
 					int count = binaryReader.ReadInt32();
 					string textureArg = Encoding.ASCII.GetString(binaryReader.ReadBytes(count));
 					Form1.ShadersArr[j].TextureArg1 = textureArg;
-					Form1.ShadersArr[j].TwoSideArg0 = (int)binaryReader.ReadByte();
+					Form1.ShadersArr[j].TwoSideArg0 = binaryReader.ReadByte();
 					count = binaryReader.ReadInt32();
 					string blend = Encoding.ASCII.GetString(binaryReader.ReadBytes(count));
 					string[] blendParts = blend.Split(new char[]
@@ -1574,10 +1574,10 @@ namespace COB文件生成工具
 						Form1.SceneObjectsArr[k].VerticesArr[m].nx = binaryReader.ReadSingle();
 						Form1.SceneObjectsArr[k].VerticesArr[m].ny = binaryReader.ReadSingle();
 						Form1.SceneObjectsArr[k].VerticesArr[m].nz = binaryReader.ReadSingle();
-						Form1.SceneObjectsArr[k].VerticesArr[m].c1 = (int)binaryReader.ReadByte();
-						Form1.SceneObjectsArr[k].VerticesArr[m].c2 = (int)binaryReader.ReadByte();
-						Form1.SceneObjectsArr[k].VerticesArr[m].c3 = (int)binaryReader.ReadByte();
-						Form1.SceneObjectsArr[k].VerticesArr[m].c4 = (int)binaryReader.ReadByte();
+						Form1.SceneObjectsArr[k].VerticesArr[m].c1 = binaryReader.ReadByte();
+						Form1.SceneObjectsArr[k].VerticesArr[m].c2 = binaryReader.ReadByte();
+						Form1.SceneObjectsArr[k].VerticesArr[m].c3 = binaryReader.ReadByte();
+						Form1.SceneObjectsArr[k].VerticesArr[m].c4 = binaryReader.ReadByte();
 						Form1.SceneObjectsArr[k].VerticesArr[m].t1 = binaryReader.ReadSingle();
 						Form1.SceneObjectsArr[k].VerticesArr[m].t2 = binaryReader.ReadSingle();
 					}
