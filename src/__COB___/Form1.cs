@@ -281,17 +281,7 @@ namespace COB文件生成工具
 			TextWriter textWriter = new StreamWriter(outpath);
 			textWriter.Write("1.文件头: COL V1.0 <byte*10>");
 			textWriter.WriteLine();
-			textWriter.Write(string.Concat(new string[]
-			{
-				"2.包围盒XYZ分割数目和乘积<int*4>:",
-				Form1.baoweihe.xnum.ToString(),
-				" ",
-				Form1.baoweihe.ynum.ToString(),
-				" ",
-				Form1.baoweihe.znum.ToString("X"),
-				" ",
-				(Form1.baoweihe.xnum * Form1.baoweihe.ynum * Form1.baoweihe.znum).ToString()
-			}));
+			textWriter.Write("2.包围盒XYZ分割数目和乘积<int*4>:" + Form1.baoweihe.xnum.ToString() + " " + Form1.baoweihe.ynum.ToString() + " " + Form1.baoweihe.znum.ToString("X") + " " + (Form1.baoweihe.xnum * Form1.baoweihe.ynum * Form1.baoweihe.znum).ToString());
 			textWriter.WriteLine();
 			textWriter.Write("3.填充值CobCutSize<float*3>:");
 			textWriter.WriteLine(Form1.CobCutSize_X.ToString() + " " + Form1.CobCutSize_Y.ToString() + " " + Form1.CobCutSize_Z.ToString());
@@ -304,17 +294,7 @@ namespace COB文件生成工具
 				{
 					for (int k = 0; k < Form1.baoweihe.xnum; k++)
 					{
-						textWriter.Write(string.Concat(new string[]
-						{
-							i.ToString(),
-							".",
-							j.ToString(),
-							".",
-							k.ToString(),
-							"->",
-							Form1.boxcob[i, j, k].NumberArr.Count.ToString("X"),
-							" "
-						}));
+						textWriter.Write(i.ToString() + "." + j.ToString() + "." + k.ToString() + "->" + Form1.boxcob[i, j, k].NumberArr.Count.ToString("X") + " ");
 						for (int l = 0; l < Form1.boxcob[i, j, k].NumberArr.Count; l++)
 						{
 							textWriter.Write(Form1.boxcob[i, j, k].NumberArr[l].ToString("X") + " ");
@@ -1527,10 +1507,7 @@ namespace COB文件生成工具
 					Form1.ShadersArr[j].TwoSideArg0 = binaryReader.ReadByte();
 					count = binaryReader.ReadInt32();
 					string blend = Encoding.ASCII.GetString(binaryReader.ReadBytes(count));
-					string[] blendParts = blend.Split(new char[]
-					{
-						' '
-					});
+					string[] blendParts = blend.Split(' ');
 					Form1.ShadersArr[j].BlendArg0 = blendParts[0];
 					Form1.ShadersArr[j].BlendArg1 = blendParts[1];
 					Form1.ShadersArr[j].BlendArg2 = blendParts[2];
@@ -1614,37 +1591,17 @@ namespace COB文件生成工具
 					textWriter.WriteLine("{");
 					textWriter.WriteLine("  Texture " + Form1.ShadersArr[j].TextureArg0.ToString() + " " + Form1.ShadersArr[j].TextureArg1);
 					textWriter.WriteLine("  TwoSide " + Form1.ShadersArr[j].TwoSideArg0.ToString());
-					textWriter.WriteLine(string.Concat(new string[]
-					{
-						"  Blend ",
-						Form1.ShadersArr[j].BlendArg0,
-						" ",
-						Form1.ShadersArr[j].BlendArg1,
-						" ",
-						Form1.ShadersArr[j].BlendArg2
-					}));
+					textWriter.WriteLine("  Blend " + Form1.ShadersArr[j].BlendArg0 + " " + Form1.ShadersArr[j].BlendArg1 + " " + Form1.ShadersArr[j].BlendArg2);
 					textWriter.WriteLine("  Opaque " + string.Format("{0:F3}", Form1.ShadersArr[j].OpaqueArg0));
 					textWriter.WriteLine("}");
 				}
-				textWriter.WriteLine(string.Concat(new string[]
-				{
-					"SceneObjects ",
-					Form1.SceneObjectsCount.ToString(),
-					" DummeyObjects ",
-					Form1.DummeyObjectsCount.ToString()
-				}));
+				textWriter.WriteLine("SceneObjects " + Form1.SceneObjectsCount.ToString() + " DummeyObjects " + Form1.DummeyObjectsCount.ToString());
 				textWriter.WriteLine("Vertices " + Form1.VerticesCount.ToString() + " Faces " + Form1.FacesCount.ToString());
 				for (int k = 0; k < Form1.SceneObjectsArr.Length; k++)
 				{
 					textWriter.WriteLine("Object " + Form1.SceneObjectsArr[k].name);
 					textWriter.WriteLine("{");
-					textWriter.WriteLine(string.Concat(new string[]
-					{
-						"  Vertices ",
-						Form1.SceneObjectsArr[k].VerticesNum.ToString(),
-						" Faces ",
-						Form1.SceneObjectsArr[k].FacesNum.ToString()
-					}));
+					textWriter.WriteLine("  Vertices " + Form1.SceneObjectsArr[k].VerticesNum.ToString() + " Faces " + Form1.SceneObjectsArr[k].FacesNum.ToString());
 					for (int l = 0; l < Form1.SceneObjectsArr[k].VerticesNum; l++)
 					{
 						textWriter.Write("  v  ");
@@ -1670,7 +1627,7 @@ namespace COB文件生成工具
 						textWriter.Write("  f");
 						textWriter.Write(" " + Form1.SceneObjectsArr[k].FacesArr[m].shaderIndex.ToString());
 						textWriter.Write(" " + Form1.SceneObjectsArr[k].FacesArr[m].v1.ToString());
-						textWriter.Write(" " + Form1.SceneObjectsArr[k].FacesArr[m].v2.ToString(), this.ToString());
+						textWriter.Write(" " + Form1.SceneObjectsArr[k].FacesArr[m].v2.ToString());
 						textWriter.Write(" " + Form1.SceneObjectsArr[k].FacesArr[m].v3.ToString());
 						textWriter.Write(" " + string.Format("{0:F3}", Form1.SceneObjectsArr[k].FacesArr[m].fx));
 						textWriter.Write(" " + string.Format("{0:F3}", Form1.SceneObjectsArr[k].FacesArr[m].fy));
