@@ -74,8 +74,7 @@ namespace COB文件生成工具
 					Form1.cobfaceArr[idx].point3x = Form1.SceneObjectsArr[i].VerticesArr[Form1.SceneObjectsArr[i].FacesArr[j].v3].x;
 					Form1.cobfaceArr[idx].point3y = Form1.SceneObjectsArr[i].VerticesArr[Form1.SceneObjectsArr[i].FacesArr[j].v3].y;
 					Form1.cobfaceArr[idx].point3z = Form1.SceneObjectsArr[i].VerticesArr[Form1.SceneObjectsArr[i].FacesArr[j].v3].z;
-					float bound = 0f;
-					bound = ((Form1.cobfaceArr[idx].point1x >= Form1.cobfaceArr[idx].point2x) ? Form1.cobfaceArr[idx].point2x : Form1.cobfaceArr[idx].point1x);
+					float bound = ((Form1.cobfaceArr[idx].point1x >= Form1.cobfaceArr[idx].point2x) ? Form1.cobfaceArr[idx].point2x : Form1.cobfaceArr[idx].point1x);
 					Form1.cobfaceArr[idx].beginx = ((bound > Form1.cobfaceArr[idx].point3x) ? Form1.cobfaceArr[idx].point3x : bound);
 					bound = ((Form1.cobfaceArr[idx].point1y >= Form1.cobfaceArr[idx].point2y) ? Form1.cobfaceArr[idx].point2y : Form1.cobfaceArr[idx].point1y);
 					Form1.cobfaceArr[idx].beginy = ((bound > Form1.cobfaceArr[idx].point3y) ? Form1.cobfaceArr[idx].point3y : bound);
@@ -399,8 +398,7 @@ namespace COB文件生成工具
 					Form1.cobfaceArr[idx].point3x = Form1.SceneObjectsArr[i].VerticesArr[Form1.SceneObjectsArr[i].FacesArr[j].v3].x;
 					Form1.cobfaceArr[idx].point3y = Form1.SceneObjectsArr[i].VerticesArr[Form1.SceneObjectsArr[i].FacesArr[j].v3].y;
 					Form1.cobfaceArr[idx].point3z = Form1.SceneObjectsArr[i].VerticesArr[Form1.SceneObjectsArr[i].FacesArr[j].v3].z;
-					float bound = 0f;
-					bound = ((Form1.cobfaceArr[idx].point1x >= Form1.cobfaceArr[idx].point2x) ? Form1.cobfaceArr[idx].point2x : Form1.cobfaceArr[idx].point1x);
+					float bound = ((Form1.cobfaceArr[idx].point1x >= Form1.cobfaceArr[idx].point2x) ? Form1.cobfaceArr[idx].point2x : Form1.cobfaceArr[idx].point1x);
 					Form1.cobfaceArr[idx].beginx = ((bound > Form1.cobfaceArr[idx].point3x) ? Form1.cobfaceArr[idx].point3x : bound);
 					bound = ((Form1.cobfaceArr[idx].point1y >= Form1.cobfaceArr[idx].point2y) ? Form1.cobfaceArr[idx].point2y : Form1.cobfaceArr[idx].point1y);
 					Form1.cobfaceArr[idx].beginy = ((bound > Form1.cobfaceArr[idx].point3y) ? Form1.cobfaceArr[idx].point3y : bound);
@@ -953,8 +951,7 @@ namespace COB文件生成工具
 
 		private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			int selectedIndex = this.CB_SelMatch.SelectedIndex;
-			switch (selectedIndex)
+			switch (this.CB_SelMatch.SelectedIndex)
 			{
 			case 0:
 				Form1.CobCutSize_X = 30f;
@@ -1493,8 +1490,7 @@ namespace COB文件生成工具
 				for (int i = 0; i < Form1.TexturesCount; i++)
 				{
 					int count = binaryReader.ReadInt32();
-					string textureName = Encoding.ASCII.GetString(binaryReader.ReadBytes(count));
-					Form1.TexturesNames.Add(textureName);
+					Form1.TexturesNames.Add(Encoding.ASCII.GetString(binaryReader.ReadBytes(count)));
 				}
 				Form1.ShaderCount = binaryReader.ReadInt32();
 				Form1.ShadersArr = new Form1.ShaderContent[Form1.ShaderCount];
@@ -1502,12 +1498,10 @@ namespace COB文件生成工具
 				{
 					Form1.ShadersArr[j].TextureArg0 = binaryReader.ReadInt32();
 					int count = binaryReader.ReadInt32();
-					string textureArg = Encoding.ASCII.GetString(binaryReader.ReadBytes(count));
-					Form1.ShadersArr[j].TextureArg1 = textureArg;
+					Form1.ShadersArr[j].TextureArg1 = Encoding.ASCII.GetString(binaryReader.ReadBytes(count));
 					Form1.ShadersArr[j].TwoSideArg0 = binaryReader.ReadByte();
 					count = binaryReader.ReadInt32();
-					string blend = Encoding.ASCII.GetString(binaryReader.ReadBytes(count));
-					string[] blendParts = blend.Split(' ');
+					string[] blendParts = Encoding.ASCII.GetString(binaryReader.ReadBytes(count)).Split(' ');
 					Form1.ShadersArr[j].BlendArg0 = blendParts[0];
 					Form1.ShadersArr[j].BlendArg1 = blendParts[1];
 					Form1.ShadersArr[j].BlendArg2 = blendParts[2];
