@@ -906,7 +906,7 @@ namespace COB文件生成工具
 			this.CB_SelMatch.SelectedIndex = 3;
 		}
 
-		private void button1_Click(object sender, EventArgs e)
+		private void BtnAuto_Click(object sender, EventArgs e)
 		{
 			bool noneFound = Form1.CobRealList.Count == 0;
 			if (noneFound)
@@ -949,7 +949,7 @@ namespace COB文件生成工具
 			MessageBox.Show("\r\n欢迎热衷于地图制作玩家,联系笔者\r\n烛火QQ:123456789\r\n感谢:\r\n甲某,乙某,丙某2022年1月20日01:52:40\r\n更新功能: 自动识别实体模型", "COB生成器 1.08");
 		}
 
-		private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+		private void CB_SelMatch_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			switch (this.CB_SelMatch.SelectedIndex)
 			{
@@ -1204,7 +1204,7 @@ namespace COB文件生成工具
 			this.CB_SelMatch.Name = "CB_SelMatch";
 			this.CB_SelMatch.Size = new Size(83, 24);
 			this.CB_SelMatch.TabIndex = 7;
-			this.CB_SelMatch.SelectedIndexChanged += new EventHandler(this.comboBox1_SelectedIndexChanged);
+			this.CB_SelMatch.SelectedIndexChanged += new EventHandler(this.CB_SelMatch_SelectedIndexChanged);
 			this.label7.AutoSize = true;
 			this.label7.Font = new Font("隶书", 12.75f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
 			this.label7.ForeColor = Color.FromArgb(0, 192, 0);
@@ -1317,7 +1317,7 @@ namespace COB文件生成工具
 			this.BtnAuto.TabIndex = 9;
 			this.BtnAuto.Text = "自动识别";
 			this.BtnAuto.UseVisualStyleBackColor = true;
-			this.BtnAuto.Click += new EventHandler(this.button1_Click);
+			this.BtnAuto.Click += new EventHandler(this.BtnAuto_Click);
 			this.groupBox4.Controls.Add(this.Btn_Help);
 			this.groupBox4.Controls.Add(this.BTNMine);
 			this.groupBox4.Controls.Add(this.BtnAuto);
