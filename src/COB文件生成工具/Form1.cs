@@ -672,7 +672,7 @@ namespace COB文件生成工具
 				}
 				else
 				{
-					bool touchesCorner = this.cobfacetobox[i].point8.x == Form1.baoweihe.beginx && this.cobfacetobox[i].point8.y == Form1.baoweihe.beginy && this.cobfacetobox[i].point8.z == Form1.baoweihe.beginz;
+					bool touchesCorner = this.cobfacetobox[i].point8.x == Form1.baoweihe.beginx && this.cobfacetobox[i].point8.y == Form1.baoweihe.beginy && this.cobfacetobox[i].point8.z == Form1.baoweihe.beginz && Form1.cobfaceArr[i].isreal;
 					if (touchesCorner)
 					{
 						Form1.boxcob[0, 0, 0].NumberArr.Add(Form1.cobfaceArr[i].Number);

@@ -227,8 +227,8 @@ namespace COB文件生成工具.Tests
 		[Fact]
 		public void GenerateKeepsFacesWhoseCornersLieOnGridLines()
 		{
-			// real_far ends on grid lines, real_xz begins on an x and a z line, real_xyz on all three
-			string gmb = this.Gmb(new[] { "wall.dds" }, Box("Box01", -100f, -100f, -100f, 100f, 100f, 100f), Tri("real_far", 10f, 10f, 10f, 90f), Tri("real_xz", 0f, 10f, 0f, 50f), Tri("real_xyz", 0f, 0f, 0f, 50f));
+			// real_far ends on grid lines, real_xz begins on an x and a z line, real_xyz on all three; the unchecked lamp ends on the box's begin corner
+			string gmb = this.Gmb(new[] { "wall.dds" }, Box("Box01", -100f, -100f, -100f, 100f, 100f, 100f), Tri("real_far", 10f, 10f, 10f, 90f), Tri("real_xz", 0f, 10f, 0f, 50f), Tri("real_xyz", 0f, 0f, 0f, 50f), Tri("lamp", -110f, -110f, -110f));
 			this.Load(gmb);
 			this.Click("BtnAuto");
 			this.Click("BtnWrite");
@@ -237,6 +237,7 @@ namespace COB文件生成工具.Tests
 			Assert.Equal(new[] { 13, 14, 16, 17, 22, 23, 25, 26 }, cellsOf(12));
 			Assert.Equal(new[] { 3, 4, 12, 13 }, cellsOf(13));
 			Assert.Equal(new[] { 0, 1, 3, 4, 9, 10, 12, 13 }, cellsOf(14));
+			Assert.Empty(cellsOf(15));
 		}
 
 		[Fact]
