@@ -27,14 +27,25 @@ namespace COB文件生成工具
 			bool canceled = openFileDialog.ShowDialog() != DialogResult.OK;
 			if (!canceled)
 			{
-				this.fileNameGMB = openFileDialog.FileName;
-				bool failed = !this.openGMB.ReadGMBDate(this.fileNameGMB);
+				bool failed;
+				try
+				{
+					failed = !this.openGMB.ReadGMBDate(openFileDialog.FileName);
+				}
+				catch (EndOfStreamException)
+				{
+					Form1.SceneObjectsCount = 0;
+					Form1.CobRealList.Clear();
+					this.CLB.Items.Clear();
+					failed = true;
+				}
 				if (failed)
 				{
 					MessageBox.Show("这不是GMB文件!");
 				}
 				else
 				{
+					this.fileNameGMB = openFileDialog.FileName;
 					this.CLB.Items.Clear();
 					this.SetList();
 					this.BtnWrite.Enabled = true;
@@ -1482,10 +1493,14 @@ namespace COB文件生成工具
 		{
 			public bool ReadGMBDate(string path)
 			{
+				BinaryReader binaryReader = new BinaryReader(new MemoryStream(File.ReadAllBytes(path)));
+				bool isGMB = Encoding.ASCII.GetString(binaryReader.ReadBytes("GMDL V1.00".Length)) == "GMDL V1.00";
+				if (!isGMB)
+				{
+					return false;
+				}
 				Form1.CobRealList.Clear();
 				Form1.TexturesNames.Clear();
-				BinaryReader binaryReader = new BinaryReader(new StreamReader(path).BaseStream);
-				binaryReader.ReadBytes("GMDL V1.00".Length);
 				Form1.TexturesCount = binaryReader.ReadInt32();
 				for (int i = 0; i < Form1.TexturesCount; i++)
 				{

@@ -137,10 +137,10 @@ namespace COB文件生成工具.Tests
 		}
 
 		// Answers the next dialog above Form1 and returns its caption: a file dialog gets the path typed and opened, any other dialog is closed.
-		private List<string> Answer(string path = null)
+		private List<string> Answer(string path = null, int interval = 100)
 		{
 			List<string> seen = new List<string>();
-			Timer timer = new Timer { Interval = 100 };
+			Timer timer = new Timer { Interval = interval };
 			timer.Tick += delegate
 			{
 				timer.Stop();
@@ -196,6 +196,31 @@ namespace COB文件生成工具.Tests
 			Assert.Equal(4, this.Get<CheckedListBox>("CLB").Items.Count);
 			this.Click("BtnWrite");
 			Assert.Equal(Path.ChangeExtension(gmb, "cob") + "生成成功!", this.Label());
+			// a file that is not a GMB is refused and the loaded scene stays, with its own .cob
+			string text = Path.Combine(this.dir, "text.GMB");
+			File.WriteAllText(text, "not a scene");
+			List<string> seen = this.Answer(null, 3000);
+			this.Load(text);
+			Assert.Single(seen);
+			Assert.Equal(4, this.Get<CheckedListBox>("CLB").Items.Count);
+			this.Click("BtnAuto");
+			Assert.Equal("自动识别:  需要实体模型1个", this.Label());
+			this.Click("BtnWrite");
+			Assert.Equal(Path.ChangeExtension(gmb, "cob") + "生成成功!", this.Label());
+			Assert.False(File.Exists(Path.ChangeExtension(text, "cob")));
+			// a truncated GMB is refused, its file let go, and the half-read scene is not generated
+			string cut = this.Gmb(new[] { "wall.dds" }, Tri("real_desk", 10f, 10f, 10f));
+			byte[] bytes = File.ReadAllBytes(cut);
+			File.WriteAllBytes(cut, bytes.Take(bytes.Length - 4).ToArray());
+			seen = this.Answer(null, 3000);
+			this.Load(cut);
+			Assert.Single(seen);
+			File.OpenWrite(cut).Dispose();
+			Assert.Empty(this.Get<CheckedListBox>("CLB").Items);
+			this.Click("BtnWrite");
+			Assert.Equal("包围盒不存在，无法生成cob!", this.Label());
+			this.Click("BtnAuto");
+			Assert.StartsWith("未识别到实体前缀模型名", this.Label());
 		}
 
 		[Fact]
